@@ -161,14 +161,14 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    unsafe internal static bool ase(moduleServers.ModuleServers* te, Statement* passStatement) {
+    unsafe internal static bool ase(emissaryRT.moduleServers.ModuleServers* te, Statement* passStatement) {
         atr(te);
         ats(te);
         return true;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    unsafe internal static bool ata(moduleServers.ModuleServers* te, Statement* passStatement, DBCache* passDNSRecord) {
+    unsafe internal static bool ata(emissaryRT.moduleServers.ModuleServers* te, Statement* passStatement, DBCache* passDNSRecord) {
 
         string ownerName = new string((sbyte*)anm(passDNSRecord, 4u));
         // Backslashes are doubled before quotes are escaped. In the other order the backslash
@@ -558,7 +558,7 @@ internal partial class Module1
             {
                 if (string.Compare(passType, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 8u, (uint)col)), System.StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    if (string.Compare(passFQDN, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 3u, (uint)col)), System.StringComparison.OrdinalIgnoreCase) == 0)
+                    if (string.Compare(passFQDN, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 4u, (uint)col)), System.StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         break;
                     }
