@@ -73,6 +73,12 @@ public unsafe class ArrayTests
         Module1.are(connections);
         Module1.are(connections);
         for (int i = 0; i < 3; i++) Assert.Equal(0, ((int*)connections)[i]);
+
+        std.ff* owner = Zeroed<std.ff>(16);
+        int value = 1;
+        Module1.auo((std.bh*)((byte*)owner + 4), &value);
+        Module1.avs(owner);
+        for (int i = 1; i < 4; i++) Assert.Equal(0, ((int*)owner)[i]);
     }
 
     [Fact]
