@@ -178,10 +178,16 @@ internal partial class Module1
         System.Management.ManagementObjectSearcher manageObj = new System.Management.ManagementObjectSearcher(Module1.awe((fo*)((byte*)te + 184)), new System.Management.ObjectQuery("SELECT * FROM MicrosoftDNS_ResourceRecord WHERE OwnerName = '" + quotedName + "'"));
         System.Management.ManagementObjectCollection get = manageObj.Get();
         System.Collections.IEnumerator r = get.GetEnumerator();
-        // Only the first object the enumerator yields is deleted.
-        r.MoveNext();
-        ((System.Management.ManagementObject)r.Current).Delete();
-        return true;
+        // Only the first object the enumerator yields is deleted. With none, nothing is and the
+        // return is false.
+        bool found = r.MoveNext();
+        if (found)
+        {
+            ((System.Management.ManagementObject)r.Current).Delete();
+        }
+        get.Dispose();
+        manageObj.Dispose();
+        return found;
     }
 
     /// <summary>

@@ -31,6 +31,9 @@ public unsafe class RecordTests
         *(int*)((byte*)record + 8) = 1;
         Assert.True(Module1.ata(Layout.Servers(scope, 212, null), null, record));
         Assert.Equal(new[] { @"OBrien\x.example.com", "O'Brienx.example.com" }, Records(scope).Select(r => r.GetPropertyValue("OwnerName")));
+        // Once it is gone, nothing is deleted and the return is false.
+        Assert.False(Module1.ata(Layout.Servers(scope, 212, null), null, record));
+        Assert.Equal(2, Records(scope).Count);
     }
 
     [Fact]

@@ -24,7 +24,7 @@ namespace System.Management
         public ObjectQuery(string query) { this.query = query; }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         static readonly Regex Wql = new Regex(@"^SELECT \* FROM (\w+)(?: WHERE (\w+) = '((?:[^'\\]|\\.)*)')?$", RegexOptions.IgnoreCase);
         readonly ManagementScope scope;
@@ -46,15 +46,20 @@ namespace System.Management
                     && (!m.Groups[2].Success || literal.Equals(o.GetPropertyValue(m.Groups[2].Value).ToString(), StringComparison.OrdinalIgnoreCase)))
                 .ToList());
         }
+
+        // The file is read whole in Get, so nothing stays open to release.
+        public void Dispose() { }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         readonly List<ManagementObject> objects;
 
         internal ManagementObjectCollection(List<ManagementObject> objects) { this.objects = objects; }
 
         public IEnumerator GetEnumerator() { return objects.GetEnumerator(); }
+
+        public void Dispose() { }
     }
 
     public class ManagementBaseObject
