@@ -345,39 +345,39 @@ internal partial class Module1
     /// hold. Example: rows 10, 20, 30; 25 gives 2 and 40 gives 3, which is the row count.
     /// </summary>
     unsafe internal static int ati(emissaryRT.moduleServers.ModuleServers* te, uint passAddress, [MarshalAs(UnmanagedType.U1)] bool passInsert) {
-        int col;
+        int row;
         if (passInsert)
         {
 
-            for (col = 0; col < Module1.amr(*(int*)((byte*)te + 196)); ++col)
+            for (row = 0; row < Module1.amr(*(int*)((byte*)te + 196)); ++row)
             {
-                if (passAddress <= (uint)*(int*)Module1.ano(*(int*)((byte*)te + 196), 10u, (uint)col))
+                if (passAddress <= (uint)*(int*)Module1.ano(*(int*)((byte*)te + 196), 10u, (uint)row))
                 {
                     break;
                 }
             }
 
-            return col;
+            return row;
         }
 
         // Without passInsert, this is an exact search. It returns -1 when no row matches, and the
         // first match when there are duplicates.
-        for (col = 0; col < Module1.amr(*(int*)((byte*)te + 196)); ++col)
+        for (row = 0; row < Module1.amr(*(int*)((byte*)te + 196)); ++row)
         {
-            if (*(int*)Module1.ano(*(int*)((byte*)te + 196), 10u, (uint)col) == (int)passAddress)
+            if (*(int*)Module1.ano(*(int*)((byte*)te + 196), 10u, (uint)row) == (int)passAddress)
             {
                 break;
             }
         }
 
-        // col reaches the row count only when the loop ran to the end without a match.
-        if (Module1.amr(*(int*)((byte*)te + 196)) <= col)
+        // row reaches the row count only when the loop ran to the end without a match.
+        if (Module1.amr(*(int*)((byte*)te + 196)) <= row)
         {
             return -1;
         }
         else
         {
-            return col;
+            return row;
         }
     }
 
@@ -386,36 +386,36 @@ internal partial class Module1
     /// </summary>
     unsafe internal static int atj(emissaryRT.moduleServers.ModuleServers* te, uint passAddress, [MarshalAs(UnmanagedType.U1)] bool passInsert)
     {
-        int col;
+        int row;
         if (passInsert)
         {
 
-            for (col = 0; col < Module1.amr(*(int*)((byte*)te + 200)); ++col)
+            for (row = 0; row < Module1.amr(*(int*)((byte*)te + 200)); ++row)
             {
-                if (passAddress <= (uint)*(int*)Module1.ano(*(int*)((byte*)te + 200), 10u, (uint)col))
+                if (passAddress <= (uint)*(int*)Module1.ano(*(int*)((byte*)te + 200), 10u, (uint)row))
                 {
                     break;
                 }
             }
 
-            return col;
+            return row;
         }
 
-        for (col = 0; col < Module1.amr(*(int*)((byte*)te + 200)); ++col)
+        for (row = 0; row < Module1.amr(*(int*)((byte*)te + 200)); ++row)
         {
-            if (*(int*)Module1.ano(*(int*)((byte*)te + 200), 10u, (uint)col) == (int)passAddress)
+            if (*(int*)Module1.ano(*(int*)((byte*)te + 200), 10u, (uint)row) == (int)passAddress)
             {
                 break;
             }
         }
 
-        if (Module1.amr(*(int*)((byte*)te + 200)) <= col)
+        if (Module1.amr(*(int*)((byte*)te + 200)) <= row)
         {
             return -1;
         }
         else
         {
-            return col;
+            return row;
         }
     }
 
@@ -425,36 +425,36 @@ internal partial class Module1
     /// </summary>
     unsafe internal static int atk(emissaryRT.moduleServers.ModuleServers* te, string passName, [MarshalAs(UnmanagedType.U1)] bool passInsert)
     {
-        int col;
+        int row;
         if (passInsert)
         {
 
-            for (col = 0; col < Module1.amr(*(int*)((byte*)te + 204)); ++col)
+            for (row = 0; row < Module1.amr(*(int*)((byte*)te + 204)); ++row)
             {
-                if (string.Compare(passName, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 204), 1u, (uint)col)), System.StringComparison.OrdinalIgnoreCase) <= 0)
+                if (string.Compare(passName, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 204), 1u, (uint)row)), System.StringComparison.OrdinalIgnoreCase) <= 0)
                 {
                     break;
                 }
             }
 
-            return col;
+            return row;
         }
 
-        for (col = 0; col < Module1.amr(*(int*)((byte*)te + 204)); ++col)
+        for (row = 0; row < Module1.amr(*(int*)((byte*)te + 204)); ++row)
         {
-            if (string.Compare(passName, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 204), 1u, (uint)col)), System.StringComparison.OrdinalIgnoreCase) == 0)
+            if (string.Compare(passName, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 204), 1u, (uint)row)), System.StringComparison.OrdinalIgnoreCase) == 0)
             {
                 break;
             }
         }
 
-        if (Module1.amr(*(int*)((byte*)te + 204)) <= col)
+        if (Module1.amr(*(int*)((byte*)te + 204)) <= row)
         {
             return -1;
         }
         else
         {
-            return col;
+            return row;
         }
     }
 
@@ -465,13 +465,13 @@ internal partial class Module1
     /// </summary>
     unsafe internal static int atl(emissaryRT.moduleServers.ModuleServers* te, string passZone, string passName, [MarshalAs(UnmanagedType.U1)] bool passInsert)
     {
-        int col, _Num;
+        int row, _Num;
         if (passInsert)
         {
 
-            for (col = 0; col < Module1.amr(*(int*)((byte*)te + 208)); ++col)
+            for (row = 0; row < Module1.amr(*(int*)((byte*)te + 208)); ++row)
             {
-                _Num = string.Compare(passZone, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 208), 3u, (uint)col)), System.StringComparison.OrdinalIgnoreCase);
+                _Num = string.Compare(passZone, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 208), 3u, (uint)row)), System.StringComparison.OrdinalIgnoreCase);
 
                 if (_Num < 0)
                 {
@@ -480,7 +480,7 @@ internal partial class Module1
 
                 if (_Num == 0)
                 {
-                    _Num = string.Compare(passName, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 208), 2u, (uint)col)), System.StringComparison.OrdinalIgnoreCase);
+                    _Num = string.Compare(passName, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 208), 2u, (uint)row)), System.StringComparison.OrdinalIgnoreCase);
 
                     if (_Num <= 0)
                     {
@@ -490,27 +490,27 @@ internal partial class Module1
 
             }
 
-            return col;
+            return row;
         }
 
-        for (col = 0; col < Module1.amr(*(int*)((byte*)te + 208)); ++col)
+        for (row = 0; row < Module1.amr(*(int*)((byte*)te + 208)); ++row)
         {
-            if (string.Compare(passZone, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 208), 3u, (uint)col)), System.StringComparison.OrdinalIgnoreCase) == 0)
+            if (string.Compare(passZone, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 208), 3u, (uint)row)), System.StringComparison.OrdinalIgnoreCase) == 0)
             {
-                if (string.Compare(passName, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 208), 2u, (uint)col)), System.StringComparison.OrdinalIgnoreCase) == 0)
+                if (string.Compare(passName, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 208), 2u, (uint)row)), System.StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     break;
                 }
             }
         }
 
-        if (Module1.amr(*(int*)((byte*)te + 208)) <= col)
+        if (Module1.amr(*(int*)((byte*)te + 208)) <= row)
         {
             return -1;
         }
         else
         {
-            return col;
+            return row;
         }
     }
 
@@ -520,13 +520,13 @@ internal partial class Module1
     /// </summary>
     unsafe internal static int atm(emissaryRT.moduleServers.ModuleServers* te, string passDomain, string passType, string passFQDN, [MarshalAs(UnmanagedType.U1)] bool passInsert)
     {
-        int col, _Num;
+        int row, _Num;
         if (passInsert)
         {
 
-            for (col = 0; col < Module1.amr(*(int*)((byte*)te + 212)); ++col)
+            for (row = 0; row < Module1.amr(*(int*)((byte*)te + 212)); ++row)
             {
-                _Num = string.Compare(passDomain, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 7u, (uint)col)), System.StringComparison.OrdinalIgnoreCase);
+                _Num = string.Compare(passDomain, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 7u, (uint)row)), System.StringComparison.OrdinalIgnoreCase);
 
                 if (_Num < 0)
                 {
@@ -535,7 +535,7 @@ internal partial class Module1
 
                 if (_Num == 0)
                 {
-                    _Num = string.Compare(passType, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 8u, (uint)col)), System.StringComparison.OrdinalIgnoreCase);
+                    _Num = string.Compare(passType, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 8u, (uint)row)), System.StringComparison.OrdinalIgnoreCase);
 
                     if (_Num < 0)
                     {
@@ -544,7 +544,7 @@ internal partial class Module1
 
                     if (_Num == 0)
                     {
-                        _Num = string.Compare(passFQDN, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 4u, (uint)col)), System.StringComparison.OrdinalIgnoreCase);
+                        _Num = string.Compare(passFQDN, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 4u, (uint)row)), System.StringComparison.OrdinalIgnoreCase);
 
                         if (_Num <= 0)
                         {
@@ -555,16 +555,16 @@ internal partial class Module1
 
             }
 
-            return col;
+            return row;
         }
 
-        for (col = 0; col < Module1.amr(*(int*)((byte*)te + 212)); ++col)
+        for (row = 0; row < Module1.amr(*(int*)((byte*)te + 212)); ++row)
         {
-            if (string.Compare(passDomain, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 7u, (uint)col)), System.StringComparison.OrdinalIgnoreCase) == 0)
+            if (string.Compare(passDomain, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 7u, (uint)row)), System.StringComparison.OrdinalIgnoreCase) == 0)
             {
-                if (string.Compare(passType, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 8u, (uint)col)), System.StringComparison.OrdinalIgnoreCase) == 0)
+                if (string.Compare(passType, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 8u, (uint)row)), System.StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    if (string.Compare(passFQDN, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 4u, (uint)col)), System.StringComparison.OrdinalIgnoreCase) == 0)
+                    if (string.Compare(passFQDN, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 4u, (uint)row)), System.StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         break;
                     }
@@ -572,13 +572,13 @@ internal partial class Module1
             }
         }
 
-        if (Module1.amr(*(int*)((byte*)te + 212)) <= col)
+        if (Module1.amr(*(int*)((byte*)te + 212)) <= row)
         {
             return -1;
         }
         else
         {
-            return col;
+            return row;
         }
     }
 
