@@ -465,24 +465,24 @@ internal partial class Module1
     /// </summary>
     unsafe internal static int atl(emissaryRT.moduleServers.ModuleServers* te, string passZone, string passName, [MarshalAs(UnmanagedType.U1)] bool passInsert)
     {
-        int row, _Num;
+        int row, _Ans;
         if (passInsert)
         {
 
             for (row = 0; row < Module1.amr(*(int*)((byte*)te + 208)); ++row)
             {
-                _Num = string.Compare(passZone, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 208), 3u, (uint)row)), System.StringComparison.OrdinalIgnoreCase);
+                _Ans = string.Compare(passZone, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 208), 3u, (uint)row)), System.StringComparison.OrdinalIgnoreCase);
 
-                if (_Num < 0)
+                if (_Ans < 0)
                 {
                     break;
                 }
 
-                if (_Num == 0)
+                if (_Ans == 0)
                 {
-                    _Num = string.Compare(passName, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 208), 2u, (uint)row)), System.StringComparison.OrdinalIgnoreCase);
+                    _Ans = string.Compare(passName, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 208), 2u, (uint)row)), System.StringComparison.OrdinalIgnoreCase);
 
-                    if (_Num <= 0)
+                    if (_Ans <= 0)
                     {
                         break;
                     }
@@ -520,33 +520,33 @@ internal partial class Module1
     /// </summary>
     unsafe internal static int atm(emissaryRT.moduleServers.ModuleServers* te, string passDomain, string passType, string passFQDN, [MarshalAs(UnmanagedType.U1)] bool passInsert)
     {
-        int row, _Num;
+        int row, _Ans;
         if (passInsert)
         {
 
             for (row = 0; row < Module1.amr(*(int*)((byte*)te + 212)); ++row)
             {
-                _Num = string.Compare(passDomain, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 7u, (uint)row)), System.StringComparison.OrdinalIgnoreCase);
+                _Ans = string.Compare(passDomain, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 7u, (uint)row)), System.StringComparison.OrdinalIgnoreCase);
 
-                if (_Num < 0)
+                if (_Ans < 0)
                 {
                     break;
                 }
 
-                if (_Num == 0)
+                if (_Ans == 0)
                 {
-                    _Num = string.Compare(passType, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 8u, (uint)row)), System.StringComparison.OrdinalIgnoreCase);
+                    _Ans = string.Compare(passType, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 8u, (uint)row)), System.StringComparison.OrdinalIgnoreCase);
 
-                    if (_Num < 0)
+                    if (_Ans < 0)
                     {
                         break;
                     }
 
-                    if (_Num == 0)
+                    if (_Ans == 0)
                     {
-                        _Num = string.Compare(passFQDN, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 4u, (uint)row)), System.StringComparison.OrdinalIgnoreCase);
+                        _Ans = string.Compare(passFQDN, new string((sbyte*)Module1.ano(*(int*)((byte*)te + 212), 4u, (uint)row)), System.StringComparison.OrdinalIgnoreCase);
 
-                        if (_Num <= 0)
+                        if (_Ans <= 0)
                         {
                             break;
                         }
