@@ -29,7 +29,7 @@ internal partial class Module1
 
             // Rebuilt after the possible growth, so this reads the moved storage and not the freed
             // block.
-            emissaryRT.Environment** ret = *_Myfirst + _Idx;
+            emissaryRT.Environment** _Source = *_Myfirst + _Idx;
 
             emissaryRT.Environment** _Lpos = *_Mylast;
 
@@ -38,7 +38,7 @@ internal partial class Module1
             {
                 if (_Lpos != null)
                 {
-                    *_Lpos = *ret;
+                    *_Lpos = *_Source;
                 }
 
                 ok = true;
@@ -94,7 +94,7 @@ internal partial class Module1
                 ard(te, 1u);
             }
 
-            emissaryRT.Connection** ret = *_Myfirst + _Idx;
+            emissaryRT.Connection** _Source = *_Myfirst + _Idx;
 
             emissaryRT.Connection** _Lpos = *_Mylast;
 
@@ -103,7 +103,7 @@ internal partial class Module1
             {
                 if (_Lpos != null)
                 {
-                    *_Lpos = *ret;
+                    *_Lpos = *_Source;
                 }
 
                 ok = true;
@@ -655,7 +655,7 @@ internal partial class Module1
                 avy(te, 1u);
             }
 
-            int* ret = *_Myfirst + _Idx;
+            int* _Source = *_Myfirst + _Idx;
 
             int* _Lpos = *_Mylast;
 
@@ -664,7 +664,7 @@ internal partial class Module1
             {
                 if (_Lpos != null)
                 {
-                    *_Lpos = *ret;
+                    *_Lpos = *_Source;
                 }
 
                 ok = true;
@@ -732,7 +732,7 @@ internal partial class Module1
                 avy(te, 1u);
             }
 
-            int* ret = *_Myfirst + _Idx;
+            int* _Source = *_Myfirst + _Idx;
 
             int* _Lpos = *_Mylast;
 
@@ -741,7 +741,7 @@ internal partial class Module1
             {
                 if (_Lpos != null)
                 {
-                    *_Lpos = *ret;
+                    *_Lpos = *_Source;
                 }
 
                 ok = true;
@@ -803,7 +803,7 @@ internal partial class Module1
                 awa(te, 1u);
             }
 
-            HINSTANCE__** ret = *_Myfirst + _Idx;
+            HINSTANCE__** _Source = *_Myfirst + _Idx;
 
             HINSTANCE__** _Lpos = *_Mylast;
 
@@ -812,7 +812,7 @@ internal partial class Module1
             {
                 if (_Lpos != null)
                 {
-                    *_Lpos = *ret;
+                    *_Lpos = *_Source;
                 }
 
                 ok = true;
@@ -879,7 +879,7 @@ internal partial class Module1
                 awa(te, 1u);
             }
 
-            HINSTANCE__** ret = *_Myfirst + _Idx;
+            HINSTANCE__** _Source = *_Myfirst + _Idx;
 
             HINSTANCE__** _Lpos = *_Mylast;
 
@@ -888,7 +888,7 @@ internal partial class Module1
             {
                 if (_Lpos != null)
                 {
-                    *_Lpos = *ret;
+                    *_Lpos = *_Source;
                 }
 
                 ok = true;
@@ -937,7 +937,7 @@ internal partial class Module1
                 awl(te, 1u);
             }
 
-            std.bd* ret = (std.bd*)((byte*)*_Myfirst + _Idx * 24);
+            std.bd* _Source = (std.bd*)((byte*)*_Myfirst + _Idx * 24);
 
             std.bd* _Lpos = *_Mylast;
 
@@ -949,7 +949,7 @@ internal partial class Module1
                     *(int*)((byte*)_Lpos + 16) = 0;
                     *(int*)((byte*)_Lpos + 20) = 0;
                     ale(_Lpos, false, 0u);
-                    akv(_Lpos, ret);
+                    akv(_Lpos, _Source);
                 }
 
                 ok = true;
