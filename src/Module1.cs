@@ -175,18 +175,18 @@ internal partial class Module1
         // added for a quote would be doubled too. Example: O'Brien\x becomes O\'Brien\\x.
         string quotedName = ownerName.Replace("\\", "\\\\").Replace("'", "\\'");
         // The scope comes from the GCHandle slot at offset 184, resolved by awe.
-        System.Management.ManagementObjectSearcher manageObj = new System.Management.ManagementObjectSearcher(Module1.awe((fo*)((byte*)te + 184)), new System.Management.ObjectQuery("SELECT * FROM MicrosoftDNS_ResourceRecord WHERE OwnerName = '" + quotedName + "'"));
-        System.Management.ManagementObjectCollection get = manageObj.Get();
-        System.Collections.IEnumerator r = get.GetEnumerator();
+        System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher(Module1.awe((fo*)((byte*)te + 184)), new System.Management.ObjectQuery("SELECT * FROM MicrosoftDNS_ResourceRecord WHERE OwnerName = '" + quotedName + "'"));
+        System.Management.ManagementObjectCollection results = searcher.Get();
+        System.Collections.IEnumerator enumerator = results.GetEnumerator();
         // Only the first object the enumerator yields is deleted. With none, nothing is and the
         // return is false.
-        bool found = r.MoveNext();
+        bool found = enumerator.MoveNext();
         if (found)
         {
-            ((System.Management.ManagementObject)r.Current).Delete();
+            ((System.Management.ManagementObject)enumerator.Current).Delete();
         }
-        get.Dispose();
-        manageObj.Dispose();
+        results.Dispose();
+        searcher.Dispose();
         return found;
     }
 
