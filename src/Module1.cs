@@ -587,9 +587,9 @@ internal partial class Module1
     /// </summary>
     unsafe internal static void atx(std.eu* te) {
 
-        std.eu* _Right = (std.eu*)((byte*)te + 80);
-        avh(_Right);
-        buk((std.fj*)_Right);
+        std.eu* _Base = (std.eu*)((byte*)te + 80);
+        avh(_Base);
+        buk((std.fj*)_Base);
     }
 
     unsafe internal static string aub(emissaryRT.moduleServers.ModuleServers* te, System.Management.ManagementBaseObject passRecord) {
