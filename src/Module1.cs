@@ -47,7 +47,7 @@ internal partial class Module1
             {
                 if (!ok)
                 {
-                    delete((void*)_Lpos, (void*)_Lpos);
+                    delete(_Lpos, _Lpos);
                 }
             }
 
@@ -112,7 +112,7 @@ internal partial class Module1
             {
                 if (!ok)
                 {
-                    delete((void*)_Lpos, (void*)_Lpos);
+                    delete(_Lpos, _Lpos);
                 }
             }
 
@@ -619,7 +619,7 @@ internal partial class Module1
     {
         char* _Eptr;
         uint _Count;
-        if (*(ushort*)_Ptr == 0)
+        if (*_Ptr == 0)
         {
             _Count = 0;
         }
@@ -630,7 +630,7 @@ internal partial class Module1
             {
                 _Eptr++;
             }
-            while (*(short*)_Eptr != 0);
+            while (*_Eptr != 0);
             _Count = (uint)(_Eptr - _Ptr);
         }
         return azi(te, _Ptr, _Count);
@@ -673,7 +673,7 @@ internal partial class Module1
             {
                 if (!ok)
                 {
-                    delete((void*)_Lpos, (void*)_Lpos);
+                    delete(_Lpos, _Lpos);
                 }
             }
 
@@ -702,7 +702,7 @@ internal partial class Module1
             {
                 if (!ok)
                 {
-                    delete((void*)_Lpos, (void*)_Lpos);
+                    delete(_Lpos, _Lpos);
                 }
             }
 
@@ -750,7 +750,7 @@ internal partial class Module1
             {
                 if (!ok)
                 {
-                    delete((void*)_Lpos, (void*)_Lpos);
+                    delete(_Lpos, _Lpos);
                 }
             }
 
@@ -777,10 +777,10 @@ internal partial class Module1
     /// </summary>
     unsafe internal static void aus(std.bh* te)
     {
-        uint _Tlast = (uint)*(int*)((byte*)te + 4);
-        if (*(int*)te != (int)_Tlast)
+        int _Tlast = *(int*)((byte*)te + 4);
+        if (*(int*)te != _Tlast)
         {
-            *(int*)((byte*)te + 4) = (int)_Tlast - 4;
+            *(int*)((byte*)te + 4) = _Tlast - 4;
         }
 
     }
@@ -821,7 +821,7 @@ internal partial class Module1
             {
                 if (!ok)
                 {
-                    delete((void*)_Lpos, (void*)_Lpos);
+                    delete(_Lpos, _Lpos);
                 }
             }
 
@@ -850,7 +850,7 @@ internal partial class Module1
             {
                 if (!ok)
                 {
-                    delete((void*)_Lpos, (void*)_Lpos);
+                    delete(_Lpos, _Lpos);
                 }
             }
 
@@ -897,7 +897,7 @@ internal partial class Module1
             {
                 if (!ok)
                 {
-                    delete((void*)_Lpos, (void*)_Lpos);
+                    delete(_Lpos, _Lpos);
                 }
             }
 
@@ -958,7 +958,7 @@ internal partial class Module1
             {
                 if (!ok)
                 {
-                    delete((void*)_Lpos, (void*)_Lpos);
+                    delete(_Lpos, _Lpos);
                 }
             }
 
@@ -990,7 +990,7 @@ internal partial class Module1
             {
                 if (!ok)
                 {
-                    delete((void*)_Lpos, (void*)_Lpos);
+                    delete(_Lpos, _Lpos);
                 }
             }
 
@@ -1164,7 +1164,7 @@ internal partial class Module1
             // The value at offset 16 is destroyed before its node is freed. Freeing first would
             // leave the value's memory unreachable.
             ayy((std.fw*)((byte*)_Rootnode + 16));
-            delete((void*)_Rootnode);
+            delete(_Rootnode);
         }
     }
 }
