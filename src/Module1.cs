@@ -1106,8 +1106,7 @@ internal partial class Module1
     [System.Security.SecurityCritical]
     unsafe internal static void awb(fn* te)
     {
-        System.IntPtr handlePointer = new System.IntPtr(*(int*)te);
-        GCHandle gch = (GCHandle)handlePointer;
+        GCHandle gch = (GCHandle)new IntPtr(*(int*)te);
         gch.Free();
         *(int*)te = 0;
     }
@@ -1118,8 +1117,7 @@ internal partial class Module1
     [System.Security.SecuritySafeCritical]
     unsafe internal static msclr.interop.marshal_context awc(fn* te)
     {
-        System.IntPtr handlePointer = new System.IntPtr(*(int*)te);
-        GCHandle gch = (GCHandle)handlePointer;
+        GCHandle gch = (GCHandle)new IntPtr(*(int*)te);
         return (msclr.interop.marshal_context)gch.Target;
     }
 
@@ -1127,8 +1125,7 @@ internal partial class Module1
     [System.Diagnostics.DebuggerStepThrough]
     unsafe internal static void awd(fo* te)
     {
-        System.IntPtr handlePointer = new System.IntPtr(*(int*)te);
-        GCHandle gch = (GCHandle)handlePointer;
+        GCHandle gch = (GCHandle)new IntPtr(*(int*)te);
         gch.Free();
         *(int*)te = 0;
     }
@@ -1139,8 +1136,7 @@ internal partial class Module1
     [System.Security.SecuritySafeCritical]
     unsafe internal static System.Management.ManagementScope awe(fo* te)
     {
-        System.IntPtr handlePointer = new System.IntPtr(*(int*)te);
-        GCHandle gch = (GCHandle)handlePointer;
+        GCHandle gch = (GCHandle)new IntPtr(*(int*)te);
         return (System.Management.ManagementScope)gch.Target;
     }
 
