@@ -33,7 +33,7 @@ internal partial class Module1
     /// and end slots are at 0, 4 and 8. A new block grows by half the capacity, and at least to
     /// size + _Count; the elements move into it as bytes and the old block is freed.
     /// </summary>
-    unsafe internal static void bxg(void* te, uint _Count, int _Elemsize)
+    unsafe internal static void reserve(void* te, uint _Count, int _Elemsize)
     {
         byte* _First = *(byte**)te;
         uint _Size = (uint)((*(byte**)((byte*)te + 4) - _First) / _Elemsize);
@@ -52,22 +52,22 @@ internal partial class Module1
 
     unsafe internal static void arc(std.dp* te, uint _Count)
     {
-        bxg(te, _Count, 4);
+        reserve(te, _Count, 4);
     }
 
     unsafe internal static void ard(std.dn* te, uint _Count)
     {
-        bxg(te, _Count, 4);
+        reserve(te, _Count, 4);
     }
 
     unsafe internal static void avy(std.bh* te, uint _Count)
     {
-        bxg(te, _Count, 4);
+        reserve(te, _Count, 4);
     }
 
     unsafe internal static void awa(std.ey* te, uint _Count)
     {
-        bxg(te, _Count, 4);
+        reserve(te, _Count, 4);
     }
 
     /// <summary>
@@ -75,7 +75,7 @@ internal partial class Module1
     /// </summary>
     unsafe internal static void awl(std.bk* te, uint _Count)
     {
-        bxg(te, _Count, 24);
+        reserve(te, _Count, 24);
     }
 
     unsafe internal static void awt(std.bh* te)
@@ -111,7 +111,7 @@ internal partial class Module1
     /// inline with their terminating zero go to a new heap block. The units are copied before the
     /// old block is freed, so _Ptr may point into the string itself.
     /// </summary>
-    unsafe internal static void bxh(void* te, void* _Ptr, uint _Count, uint _Unitsize)
+    unsafe internal static void assign(void* te, void* _Ptr, uint _Count, uint _Unitsize)
     {
         uint _Inline = 16u / _Unitsize - 1u;
         byte* _Old = (_Inline < *(uint*)((byte*)te + 20)) ? *(byte**)te : null;
@@ -136,12 +136,12 @@ internal partial class Module1
     unsafe internal static void akv(std.bd* te, std.bd* _Right)
     {
         void* _Ptr = (15u < *(uint*)((byte*)_Right + 20)) ? *(void**)_Right : _Right;
-        bxh(te, _Ptr, *(uint*)((byte*)_Right + 16), 1u);
+        assign(te, _Ptr, *(uint*)((byte*)_Right + 16), 1u);
     }
 
     unsafe internal static std.ex* azi(std.ex* te, char* _Ptr, uint _Count)
     {
-        bxh(te, _Ptr, _Count, 2u);
+        assign(te, _Ptr, _Count, 2u);
         return te;
     }
 
